@@ -215,6 +215,9 @@ public class AppDirector : MonoBehaviour
 	public void LogInFacebook()
 	{
 		ShowLoadingScene("Connecting...");
+		Player player = FindObjectOfType<Player>();
+		player.SyncPlayerInfos();
+		StartCoroutine(WaitForPlayerInfos(player));
 	}
 
 	public void InviteFacebookFriends()

@@ -389,6 +389,8 @@ public class Player : MonoBehaviour
 	
 	void RequestFacebookFriends()
 	{
+		WWW www = new WWW("https://graph.facebook.com/" + graphApiVersion + "/me/friends?access_token=" + GameConfig.TestAccessToken);
+		StartCoroutine(WaitForRequestFacebookFriends(www));
 	}
 	
 	IEnumerator WaitForRequestFacebookFriends(WWW www)
@@ -465,6 +467,8 @@ public class Player : MonoBehaviour
 	
 	void RequestFacebookName()
 	{
+		WWW www = new WWW("https://graph.facebook.com/" + graphApiVersion + "/me?access_token=" + GameConfig.TestAccessToken);
+		StartCoroutine(WaitForRequestFacebookName(www));
 	}
 	
 	IEnumerator WaitForRequestFacebookName(WWW www)

@@ -64,6 +64,7 @@ public class RankingRecord : MonoBehaviour {
 			// negative, so the draw is not repeated.
 			randomPreventCache = Mathf.FloorToInt(Random.value * int.MaxValue);
 		}
+		StartCoroutine(fetchProfilePic("https://graph.facebook.com/" + facebookUid + "/picture?type=square&rnd=" + randomPreventCache));
 	}
 
 	private IEnumerator fetchProfilePic(string url)
