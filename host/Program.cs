@@ -46,7 +46,7 @@ public static class Program
 	{
 		switch (command) {
 			case "tap":
-				if (!Driver.Tap(rest)) Console.WriteLine("no button " + rest + " on the screen");
+				if (!Driver.Tap(rest)) Console.WriteLine("no button " + rest + " to tap on the screen");
 				return true;
 			case "type":
 				Driver.TypeText(rest);

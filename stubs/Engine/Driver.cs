@@ -73,10 +73,21 @@ namespace StandIn
 			Input.up.Clear();
 		}
 
-		// Taps an active button or press handler by its name, by name#k when several share it, or by its label.
+		// A shown image as large as the screen (such as the dialog cover) takes the taps meant for what lies under it.
+		static bool Covers(GameObject go)
+		{
+			Image image = go.GetComponent<Image>();
+			Vector2 size = ((RectTransform)go.transform).sizeDelta;
+			return image != null && image.enabled && image.fadedAlpha * image.color.a > 0.01f && size.x >= UnityEngine.Screen.width && size.y >= UnityEngine.Screen.height;
+		}
+
+		// Taps an active button or press handler by its name, by name#k when several share it, or by its label;
+		// false when there is none, or when it lies under a cover.
 		public static bool Tap(string target)
 		{
-			List<Entry> tappable = Entries().Where(e => e.tappable).ToList();
+			List<GameObject> drawn = Runtime.ActiveObjects().ToList();
+			int cover = drawn.FindLastIndex(Covers);
+			List<Entry> tappable = Entries().Where(e => e.tappable && drawn.IndexOf(e.go) > cover).ToList();
 			Entry hit = tappable.FirstOrDefault(e => e.id == target || e.Name == target)
 				?? tappable.LastOrDefault(e => e.Interactable && string.Equals(e.label, target, StringComparison.OrdinalIgnoreCase))
 				?? tappable.LastOrDefault(e => string.Equals(e.label, target, StringComparison.OrdinalIgnoreCase));

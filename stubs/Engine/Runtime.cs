@@ -84,7 +84,7 @@ namespace StandIn
 
 		internal static bool Busy()
 		{
-			return behaviours.Any(b => b is IBusy && Live(b))
+			return behaviours.Any(b => (b is IBusy || b is UnityEngine.UI.Graphic g && g.fading) && Live(b))
 				|| behaviours.OfType<MonoBehaviour>().Any(mb => !mb.destroyed && mb.coroutines.Any(co => co.Waiting));
 		}
 

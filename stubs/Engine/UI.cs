@@ -38,6 +38,8 @@ namespace UnityEngine.UI
 			get { return fadeTime <= 0 ? alphaTo : alphaFrom + (alphaTo - alphaFrom) * Mathf.Clamp01((Time.time - fadeStart) / fadeTime); }
 		}
 
+		internal bool fading { get { return fadeTime > 0 && Time.time - fadeStart < fadeTime; } }
+
 		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
 		{
 			alphaFrom = fadedAlpha;
