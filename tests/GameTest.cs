@@ -13,8 +13,8 @@ public abstract class GameTest : IDisposable
 {
 	protected readonly string prefsPath = Path.Combine(Path.GetTempPath(), "thlthw-test-" + Guid.NewGuid().ToString("N") + ".json");
 
-	// A start of the app; what a restart of the process would put back is put back.
-	protected string Boot()
+	// A start of the app; what a restart of the process would put back is put back, then setup runs.
+	protected string Boot(Action setup = null)
 	{
 		GlobalState.allowUserInput = true;
 		GameConfig.NeedOnlineLevelFile = false;
@@ -23,6 +23,7 @@ public abstract class GameTest : IDisposable
 		Advertisement.StandInReady = true;
 		UnityEngine.Purchasing.UnityPurchasing.StandInPaysFromNowOn(false);
 		WebLevel.GetSingleton().LoadResourceFromJsonString(Resources.Load<TextAsset>("levels").text);
+		setup?.Invoke();
 		Driver.Boot(prefsPath: prefsPath);
 		return Driver.Screen();
 	}
