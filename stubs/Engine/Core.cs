@@ -22,7 +22,6 @@ namespace UnityEngine
 		public static Vector3 operator *(Vector3 a, float f) { return new Vector3(a.x * f, a.y * f, a.z * f); }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return a + (b - a) * t; }
-		public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
 	}
 
 	public struct Vector4
@@ -62,7 +61,6 @@ namespace UnityEngine
 		internal static System.Random generator = new System.Random();
 		public static float value { get { return (float)generator.NextDouble(); } }
 		public static int Range(int min, int max) { return max <= min ? min : generator.Next(min, max); }
-		public static float Range(float min, float max) { return min + value * (max - min); }
 	}
 
 	public static class Time
@@ -77,7 +75,7 @@ namespace UnityEngine
 		public static void Log(object message) { Console.Error.WriteLine(message); }
 	}
 
-	public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, Delete, LeftArrow, RightArrow, UpArrow, DownArrow }
+	public enum KeyCode { None, Backspace, Escape, Space, Delete }
 
 	public static class Input
 	{
@@ -95,7 +93,7 @@ namespace UnityEngine
 		public static int height = 2208;
 	}
 
-	public enum RuntimePlatform { Android, IPhonePlayer, WindowsPlayer }
+	public enum RuntimePlatform { Android }
 
 	public static class Application
 	{
@@ -158,7 +156,7 @@ namespace UnityEngine
 
 	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { MiddleCenter, MiddleLeft, MiddleRight }
 
 	public struct CharacterInfo
 	{

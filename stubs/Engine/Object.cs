@@ -190,8 +190,6 @@ namespace UnityEngine
 			if (!wasActive && gameObject.activeInHierarchy) Runtime.Wake(gameObject);
 		}
 
-		List<Transform> Siblings { get { return parent != null ? parent.children : Runtime.roots.Select(g => g.transform).ToList(); } }
-
 		public void SetAsFirstSibling()
 		{
 			if (parent == null) return;

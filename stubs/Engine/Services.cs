@@ -57,13 +57,11 @@ namespace UnityEngine
 	{
 		readonly int doneFrame;
 		readonly byte[] body;
-		public readonly string url;
 
 		public WWW(string inurl) : this(inurl, null) { }
 
 		public WWW(string inurl, WWWForm form)
 		{
-			url = inurl;
 			body = Servers.Answer(inurl, form?.fields);
 			doneFrame = Runtime.frame + 1;
 			Driver.Requests.Add(inurl + (form == null ? string.Empty : " " + JsonSerializer.Serialize(form.fields)));

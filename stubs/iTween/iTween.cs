@@ -1,7 +1,6 @@
 // Stands in for the iTween tweening library: MoveTo, ScaleTo and ColorTo with the Hashtable keys the game uses.
 // A tween is a behaviour on the target that moves the value over game time, then calls its callbacks by SendMessage.
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,9 +23,6 @@ public class iTween : MonoBehaviour, StandIn.IBusy
 		Scale,
 		Color
 	}
-
-	// Running tweens, so a new one of the same kind on the same object replaces the old one
-	static List<iTween> running = new List<iTween>();
 
 	Kind kind;
 	float delay;
@@ -69,13 +65,10 @@ public class iTween : MonoBehaviour, StandIn.IBusy
 
 	static iTween Launch(GameObject intarget, Hashtable inargs, Kind inkind)
 	{
-		for (int index = running.Count - 1; index >= 0; index--) {
-			iTween other = running[index];
-			if (other == null || other.finished) {
-				running.RemoveAt(index);
-			} else if (other.gameObject == intarget && other.kind == inkind) {
+		// A new tween of the same kind on the same object replaces the old one
+		foreach (iTween other in intarget.GetComponents<iTween>()) {
+			if (other.kind == inkind) {
 				other.finished = true;
-				running.RemoveAt(index);
 				Destroy(other);
 			}
 		}
@@ -94,7 +87,6 @@ public class iTween : MonoBehaviour, StandIn.IBusy
 		tween.onStartTarget = Arg(inargs, "onstarttarget") as GameObject;
 		tween.onComplete = Arg(inargs, "oncomplete") as string;
 		tween.onCompleteTarget = Arg(inargs, "oncompletetarget") as GameObject;
-		running.Add(tween);
 		return tween;
 	}
 
@@ -135,7 +127,6 @@ public class iTween : MonoBehaviour, StandIn.IBusy
 			// the end value exactly
 			Apply(1f);
 			finished = true;
-			running.Remove(this);
 			Call(onComplete, onCompleteTarget);
 			Destroy(this);
 			return;
@@ -163,29 +154,16 @@ public class iTween : MonoBehaviour, StandIn.IBusy
 	void Apply(float inamount)
 	{
 		if (kind == Kind.Move) {
-			transform.localPosition = Lerp(fromVector, toVector, inamount);
+			transform.localPosition = Vector3.Lerp(fromVector, toVector, inamount);
 		} else if (kind == Kind.Scale) {
-			transform.localScale = Lerp(fromVector, toVector, inamount);
+			transform.localScale = Vector3.Lerp(fromVector, toVector, inamount);
 		} else {
 			for (int index = 0; index < graphics.Length; index++) {
 				if (graphics[index] != null) {
-					Color from = fromColors[index];
-					graphics[index].color = new Color(
-						from.r + (toColor.r - from.r) * inamount,
-						from.g + (toColor.g - from.g) * inamount,
-						from.b + (toColor.b - from.b) * inamount,
-						from.a + (toColor.a - from.a) * inamount);
+					graphics[index].color = Color.Lerp(fromColors[index], toColor, inamount);
 				}
 			}
 		}
-	}
-
-	static Vector3 Lerp(Vector3 infrom, Vector3 into, float inamount)
-	{
-		return new Vector3(
-			infrom.x + (into.x - infrom.x) * inamount,
-			infrom.y + (into.y - infrom.y) * inamount,
-			infrom.z + (into.z - infrom.z) * inamount);
 	}
 
 	float Ease(float inpercent)
