@@ -8,26 +8,17 @@ namespace GoogleMobileAds.Api
 {
 	public class AdRequest
 	{
-		List<string> testDevices;
-
-		AdRequest(List<string> intestDevices)
-		{
-			testDevices = intestDevices;
-		}
-
+		// Test devices change nothing for the stand-in ads
 		public class Builder
 		{
-			List<string> testDevices = new List<string>();
-
 			public Builder AddTestDevice(string indeviceId)
 			{
-				testDevices.Add(indeviceId);
 				return this;
 			}
 
 			public AdRequest Build()
 			{
-				return new AdRequest(new List<string>(testDevices));
+				return new AdRequest();
 			}
 		}
 	}

@@ -1,8 +1,6 @@
 // Stands in for the social sign-in graph API (graph.facebook.com): with any access token the signed-in
 // user is one test user; it answers <version>/me, <version>/me/friends and <uid>/picture (a blank PNG).
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 
@@ -29,7 +27,6 @@ namespace StandIn
 		public static List<User> Friends;
 
 		static readonly Regex version = new Regex(@"^v\d+\.\d+$");
-		static byte[] blankPicture;
 
 		static GraphServer()
 		{
@@ -53,7 +50,7 @@ namespace StandIn
 			int count = parts.Length - first;
 
 			if (count == 2 && parts[first + 1] == "picture" && parts[first] != "me") {
-				return BlankPicture();
+				return blankPicture;
 			}
 			if (first == 1 && count >= 1 && parts[1] == "me") {
 				string token;
@@ -81,57 +78,13 @@ namespace StandIn
 			return Servers.Text(JsonSerializer.Serialize(inbody));
 		}
 
-		// A 1x1 white PNG, built once: signature, IHDR, IDAT, IEND
-		static byte[] BlankPicture()
-		{
-			if (blankPicture != null) {
-				return blankPicture;
-			}
-			MemoryStream png = new MemoryStream();
-			png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-			// width 1, height 1, 8 bits, RGBA, deflate, no filter, no interlace
-			WriteChunk(png, "IHDR", new byte[] { 0, 0, 0, 1, 0, 0, 0, 1, 8, 6, 0, 0, 0 });
-			MemoryStream pixels = new MemoryStream();
-			using (ZLibStream zlib = new ZLibStream(pixels, CompressionLevel.Optimal, true)) {
-				// filter byte, then one pixel
-				zlib.Write(new byte[] { 0, 255, 255, 255, 255 });
-			}
-			WriteChunk(png, "IDAT", pixels.ToArray());
-			WriteChunk(png, "IEND", new byte[0]);
-			blankPicture = png.ToArray();
-			return blankPicture;
-		}
-
-		static void WriteChunk(MemoryStream inpng, string intype, byte[] indata)
-		{
-			byte[] typeAndData = new byte[4 + indata.Length];
-			for (int index = 0; index < 4; index++) {
-				typeAndData[index] = (byte)intype[index];
-			}
-			indata.CopyTo(typeAndData, 4);
-			WriteBigEndian(inpng, (uint)indata.Length);
-			inpng.Write(typeAndData);
-			WriteBigEndian(inpng, Crc32(typeAndData));
-		}
-
-		static void WriteBigEndian(MemoryStream instream, uint invalue)
-		{
-			instream.WriteByte((byte)(invalue >> 24));
-			instream.WriteByte((byte)(invalue >> 16));
-			instream.WriteByte((byte)(invalue >> 8));
-			instream.WriteByte((byte)invalue);
-		}
-
-		static uint Crc32(byte[] inbytes)
-		{
-			uint crc = 0xFFFFFFFF;
-			foreach (byte b in inbytes) {
-				crc ^= b;
-				for (int bit = 0; bit < 8; bit++) {
-					crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
-				}
-			}
-			return ~crc;
-		}
+		// A 1x1 white PNG: signature, IHDR, IDAT, IEND
+		static readonly byte[] blankPicture = {
+			0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0x00, 0x00, 0x00, 0x0D, 0x49, 0x48, 0x44, 0x52,
+			0x00, 0x00, 0x00, 0x01, 0x00, 0x00, 0x00, 0x01, 0x08, 0x06, 0x00, 0x00, 0x00, 0x1F, 0x15, 0xC4,
+			0x89, 0x00, 0x00, 0x00, 0x0B, 0x49, 0x44, 0x41, 0x54, 0x78, 0x9C, 0x63, 0xF8, 0x0F, 0x04, 0x00,
+			0x09, 0xFB, 0x03, 0xFD, 0xFB, 0x5E, 0x6B, 0x2B, 0x00, 0x00, 0x00, 0x00, 0x49, 0x45, 0x4E, 0x44,
+			0xAE, 0x42, 0x60, 0x82,
+		};
 	}
 }
