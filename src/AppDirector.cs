@@ -335,7 +335,9 @@ public class AppDirector : MonoBehaviour
 			yield return new WaitForSeconds(1);
 		}
 		WebLevel level = WebLevel.GetSingleton();
-		level.LoadResourceFromJsonString(www.text);
+		if (www.error == null) {
+			level.LoadResourceFromJsonString(www.text);
+		}
 		isMobileLoading--;
 		if (isMobileLoading <= 0) {
 			FinishMobileLoading();
@@ -747,9 +749,9 @@ public class AppDirector : MonoBehaviour
 		}
 
 		if (currentDialog != null) {
-			// This applies plain MinRatio and drops the 95% height cap used when the dialog
-			// opened.
-			currentDialog.transform.localScale = new Vector3(GlobalState.MinRatio, GlobalState.MinRatio, 1);
+			// The same 95% height cap as when the dialog opened.
+			float dialogRatio = Mathf.Min(GlobalState.MinRatio, Screen.height * 0.95f / currentDialog.GetComponent<RectTransform>().sizeDelta.y);
+			currentDialog.transform.localScale = new Vector3(dialogRatio, dialogRatio, 1);
 		}
 
 		dialogCover.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
@@ -825,9 +827,7 @@ public class AppDirector : MonoBehaviour
 			string lowerCaseString = Input.inputString;
 			foreach(char c in lowerCaseString)
 			{
-				// The range 'A'..'z' also lets through the six symbols that lie between 'Z' and
-				// 'a'.
-				if (currentScene == gamePlayScene && c >= 'A' && c <= 'z')
+				if (currentScene == gamePlayScene && (c >= 'A' && c <= 'Z' || c >= 'a' && c <= 'z'))
 				{
 					gamePlayScene.GetComponent<GamePlayScene>().EnterCharacter(c.ToString());
 				}

@@ -43,8 +43,8 @@ public class CharacterButton : MonoBehaviour {
     public void ResetAll ()
     {
         characterText.GetComponent<Text>().text = _characterString;
-        background.SetActive(true);
-        backgroundEmpty.SetActive(false);
+        background.SetActive(!_bombed);
+        backgroundEmpty.SetActive(_bombed);
 
         _used = false;
     }
@@ -59,8 +59,8 @@ public class CharacterButton : MonoBehaviour {
 
     public void ReleaseCharacter ()
     {
-        background.SetActive(true);
-        backgroundEmpty.SetActive(false);
+        background.SetActive(!_bombed);
+        backgroundEmpty.SetActive(_bombed);
 
         _used = false;
     }

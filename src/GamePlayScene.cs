@@ -559,6 +559,7 @@ public class GamePlayScene : BasicUI {
 		foreground.GetComponent<UnityEngine.UI.Image>().CrossFadeAlpha(0, 0.5f, true);
 		
 		currentLevel = inlevel;
+		answerString = string.Empty;
 		
 		int lineCount = 3;
 		float leftWidth = 0;
@@ -567,6 +568,7 @@ public class GamePlayScene : BasicUI {
 		for (int i = 0; i < lineCount; i++) {
 			string clue = WebLevel.GetSingleton().getClueOfLevelAtIndex(currentLevel, i);
 			string answer = WebLevel.GetSingleton().getAnswerOfLevelAtIndex(currentLevel, i);
+			answerString += answer;
 
 			bool revealedOnRight = WebLevel.GetSingleton().getClueSideOfLevelAtIndex(currentLevel, i) == 2;
 			
@@ -608,7 +610,7 @@ public class GamePlayScene : BasicUI {
 		ShuffleCharactersButtons();
 		
 		UpdateSubLevelState();
-		UpdateBoosterStates();
+		UpdateBoosterStates(firstTime: true);
 	}
 
 	string SortedString(string str)
@@ -1113,13 +1115,15 @@ public class GamePlayScene : BasicUI {
 	}
 	
 	private IEnumerator WaitForWonArcade(Player player) {
-		// Polls the sync for the win. If it fails, only "Connection Lost" shows and the continue
-		// button never appears, so input stays locked.
+		// Polls the sync for the win. If it fails, "Connection Lost" shows with the continue
+		// button, and input is let through again.
 		while (player.IsSyncing()) {
 			yield return new WaitForSeconds(1);
 		}
 		if (player.GotSyncError()) {
 			syncText.GetComponent<UnityEngine.UI.Text>().text = "Connection Lost";
+			continueButton.SetActive(true);
+			GlobalState.allowUserInput = true;
 		} else {
 			// Sync is done, so run again with no delay and take the non-syncing branch.
 			PlayWonAnimationPart2(0);

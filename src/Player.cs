@@ -814,9 +814,8 @@ public class Player : MonoBehaviour
     public int startRandomLevel()
     {
 		// Picks a level from 1 to min(arcade level, available levels). For example, arcade level 5
-		// with 20 available levels gives 1..5. Random.value can be exactly 1, which would give min
-		// + 1.
-		int randomNumber = (int) (UnityEngine.Random.value * Mathf.Min(_currentArcadeLevel, WebLevel.GetSingleton().getNumberOfAvailableLevels()));
+		// with 20 available levels gives 1..5.
+		int randomNumber = UnityEngine.Random.Range(0, Mathf.Min(_currentArcadeLevel, WebLevel.GetSingleton().getNumberOfAvailableLevels()));
 		
 		randomNumber += 1;
 		

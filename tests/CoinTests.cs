@@ -76,6 +76,12 @@ public class CoinTests : GameTest
 		Assert.False(Player.CanUseBooster(3));
 		Assert.False(Player.CanUseBooster(4));
 		Assert.False(Player.CanUseBooster(6));
+
+		// Level 3's answers need all 13 tiles, so the hints dialog has no letter to remove.
+		Restart(("currentArcadeLevel", 3));
+		Tap("PlayButton");
+		Tap("hintsButton");
+		Assert.False(Object.FindObjectOfType<BoostersDialog>().bombButton.GetComponent<UnityEngine.UI.Button>().interactable);
 	}
 
 	[Fact]

@@ -48,6 +48,18 @@ public class PlayTests : GameTest
 
 		screen = Tap("backButton");
 		Assert.Contains("[PlayButton]", screen);
+
+		// A sync that fails during the win still lets the player continue.
+		Tap("PlayButton");
+		Type("ICE");
+		Type("FIRE");
+		Servers.Offline.Add(WordGameServer.Host);
+		Driver.TypeText("PIE");
+		Driver.Run(1.05f);
+		Player.SyncPlayerInfos();
+		Driver.Settle();
+		Assert.Contains("syncText: Connection Lost", Driver.Screen());
+		Assert.Contains("levelText: LEVEL 3", Tap("continueButton"));
 	}
 
 	[Fact]
