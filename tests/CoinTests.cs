@@ -77,7 +77,7 @@ public class CoinTests : GameTest
 		Assert.False(Player.CanUseBooster(4));
 		Assert.False(Player.CanUseBooster(6));
 
-		// Level 3's answers need all 13 tiles, so the hints dialog has no letter to remove.
+		// Level 3's three answers have 13 letters in all, so the hints dialog offers no letter to remove.
 		Restart(("currentArcadeLevel", 3));
 		Tap("PlayButton");
 		Tap("hintsButton");
