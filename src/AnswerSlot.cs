@@ -186,8 +186,8 @@ public class AnswerSlot : MonoBehaviour
 		// hint mode.
 		if (lockingPress || revealed || corrected) return;
 
-		GamePlayScene gsp = FindObjectOfType<GamePlayScene>();
-		gsp.PressAnswerSlot(this, true);
+		GamePlayScene gamePlayScene = FindObjectOfType<GamePlayScene>();
+		gamePlayScene.PressAnswerSlot(this, true);
 	}
 
 
@@ -200,8 +200,8 @@ public class AnswerSlot : MonoBehaviour
 
 		if (lockingPress || revealed || corrected) return;
 
-		GamePlayScene gsp = FindObjectOfType<GamePlayScene>();
-		gsp.PressAnswerSlot(this, true);
+		GamePlayScene gamePlayScene = FindObjectOfType<GamePlayScene>();
+		gamePlayScene.PressAnswerSlot(this, true);
 	}
 
 	public void EnterCorrectState()

@@ -39,7 +39,7 @@ public class AppDirector : MonoBehaviour
 
 	string levelFileVersion = string.Empty;
 	private AudioSource source;
-	private int isMobileLoading;
+	private int mobileLoadingCount;
 	private bool finishedMobileLoading;
 	private bool needUpdateSize;
 
@@ -186,7 +186,7 @@ public class AppDirector : MonoBehaviour
 			GetOurGames();
 		}
 
-		// isMobileLoading stays 0 when this is skipped. Update then calls FinishMobileLoading on
+		// mobileLoadingCount stays 0 when this is skipped. Update then calls FinishMobileLoading on
 		// the first frame.
 		if (GameConfig.NeedOnlineLevelFile && levelFileVersion == string.Empty) {
 			GetFileVersion();
@@ -285,7 +285,7 @@ public class AppDirector : MonoBehaviour
 	{
 		// Counts one pending load. It drops only after the level file arrives, or straight away if
 		// the version reply is unusable.
-		isMobileLoading++;
+		mobileLoadingCount++;
 
 		WWWForm form = new WWWForm();
 		form.AddField("gid", GameConfig.GameId);
@@ -309,8 +309,8 @@ public class AppDirector : MonoBehaviour
 			WWW levelFileWWW = new WWW("https://levels-cdn.example/g" + GameConfig.GameId + "/levels/levels-" + levelFileVersion + ".json");
 			StartCoroutine(WaitForLevelFile(levelFileWWW));
 		} else {
-			isMobileLoading--;
-			if (isMobileLoading <= 0) {
+			mobileLoadingCount--;
+			if (mobileLoadingCount <= 0) {
 				FinishMobileLoading();
 			}
 		}
@@ -338,8 +338,8 @@ public class AppDirector : MonoBehaviour
 		if (www.error == null) {
 			level.LoadResourceFromJsonString(www.text);
 		}
-		isMobileLoading--;
-		if (isMobileLoading <= 0) {
+		mobileLoadingCount--;
+		if (mobileLoadingCount <= 0) {
 			FinishMobileLoading();
 		}
 	}
@@ -824,8 +824,8 @@ public class AppDirector : MonoBehaviour
 				}
 			}
 		} else {
-			string lowerCaseString = Input.inputString;
-			foreach(char c in lowerCaseString)
+			string inputString = Input.inputString;
+			foreach(char c in inputString)
 			{
 				if (currentScene == gamePlayScene && (c >= 'A' && c <= 'Z' || c >= 'a' && c <= 'z'))
 				{
@@ -834,7 +834,7 @@ public class AppDirector : MonoBehaviour
 			}
 		}
 		// Also covers the case where no load was ever started.
-		if (!finishedMobileLoading && isMobileLoading <= 0) {
+		if (!finishedMobileLoading && mobileLoadingCount <= 0) {
 			FinishMobileLoading();
 		}
 	}

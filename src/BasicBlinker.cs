@@ -14,14 +14,14 @@ public class BasicBlinker : MonoBehaviour {
 	void Start () {
 		blinker0.SetActive(true);
 		blinker1.SetActive(false);
-		var lastTime = new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-		lastTimeBlink = (long)(System.DateTime.UtcNow - lastTime).TotalMilliseconds;
+		var epoch = new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		lastTimeBlink = (long)(System.DateTime.UtcNow - epoch).TotalMilliseconds;
 	}
 	
 	// Update is called once per frame
 	void Update () {
-		var lastTime = new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
-		long currentTime = (long)(System.DateTime.UtcNow - lastTime).TotalMilliseconds;
+		var epoch = new System.DateTime (1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
+		long currentTime = (long)(System.DateTime.UtcNow - epoch).TotalMilliseconds;
 		// Uses wall-clock milliseconds, not Time, so blinking continues when timeScale is 0.
 		if (currentTime - lastTimeBlink > 400) {
 			blinker0.SetActive(!(blinker0.activeSelf));

@@ -10,7 +10,7 @@ public class GamePlayScene : BasicUI {
 	private int currentSubLevel;
 	private int currentBombCount;
 	private int currentRevealCount;
-	private bool shownSkipWatchAdsDialogDialog;
+	private bool shownSkipWatchAdsDialog;
 	private bool won;
 
 	public GameObject background;
@@ -770,7 +770,7 @@ public class GamePlayScene : BasicUI {
 		} else {
 			watchAdsDialogCounter = 100;
 		}
-		shownSkipWatchAdsDialogDialog = false;
+		shownSkipWatchAdsDialog = false;
 		lastInputCounter = 2.0f;
 	}
 
@@ -790,9 +790,9 @@ public class GamePlayScene : BasicUI {
 		for (int i = 0; i < answerSlots.Count; i++) {
 			// Pow returns a float; FloorToInt turns 2^i back into the integer bit. Past 31 slots
 			// the bit no longer fits an int.
-			int index = Mathf.FloorToInt(Mathf.Pow(2, i));
-			int bit = index & currentRevealCount;
-			if (bit == index) {
+			int slotBit = Mathf.FloorToInt(Mathf.Pow(2, i));
+			int bit = slotBit & currentRevealCount;
+			if (bit == slotBit) {
 				GameObject answerSlotGameObject = answerSlots[i];
 				AnswerSlot answerSlot = answerSlotGameObject.GetComponent<AnswerSlot>();
 				answerSlot.Reveal();
@@ -1137,13 +1137,13 @@ public class GamePlayScene : BasicUI {
 	private void PlayStars() {
 		string prefabPath = "Prefabs/StarsYellow";
 	
-		GameObject gameObject = Instantiate(Resources.Load(prefabPath)) as GameObject;
-		gameObject.transform.position = new Vector3(clearedText.transform.position.x, clearedText.transform.position.y, -3);
+		GameObject stars = Instantiate(Resources.Load(prefabPath)) as GameObject;
+		stars.transform.position = new Vector3(clearedText.transform.position.x, clearedText.transform.position.y, -3);
 		// The second startSize assignment replaces the first one.
-		gameObject.GetComponent<ParticleSystem>().startSize = 1.2f * GlobalState.MinRatio;
-		gameObject.GetComponent<ParticleSystem>().startSize = 1.6f * GlobalState.MinRatio;
-		gameObject.GetComponent<ParticleSystem>().loop = false;
-		gameObject.AddComponent<ParticleSystemAutoDestroy>();
+		stars.GetComponent<ParticleSystem>().startSize = 1.2f * GlobalState.MinRatio;
+		stars.GetComponent<ParticleSystem>().startSize = 1.6f * GlobalState.MinRatio;
+		stars.GetComponent<ParticleSystem>().loop = false;
+		stars.AddComponent<ParticleSystemAutoDestroy>();
 		FindObjectOfType<AppDirector>().PlaySfx("victory", 0.25f);
 	}
 
@@ -1153,9 +1153,9 @@ public class GamePlayScene : BasicUI {
 			GameObject questionNodeGameObject = questionNodes[i];
 			QuestionNode questionNode = questionNodeGameObject.GetComponent<QuestionNode>();
 			// The bit for question i is 2^i, matching the layout in currentSubLevel.
-			int index = Mathf.FloorToInt(Mathf.Pow(2, i));
+			int questionBit = Mathf.FloorToInt(Mathf.Pow(2, i));
 			if (questionNode.isAnsweredCorrectly) {
-				currentSubLevel |= index;
+				currentSubLevel |= questionBit;
 			}
 		}
 		// Runs a second answer check after the mask changes, which may set won when the last word
@@ -1174,10 +1174,10 @@ public class GamePlayScene : BasicUI {
 		for (int i = 0; i < questionNodes.Count; i++) {
 			GameObject questionNodeGameObject = questionNodes[i];
 			QuestionNode questionNode = questionNodeGameObject.GetComponent<QuestionNode>();
-			int index = Mathf.FloorToInt(Mathf.Pow(2, i));
+			int questionBit = Mathf.FloorToInt(Mathf.Pow(2, i));
 			// Marks words solved from the saved sub-level mask, so progress that is restored or
 			// bought shows up without any input.
-			if ((index & currentSubLevel) == index && !questionNode.isAnsweredCorrectly) {
+			if ((questionBit & currentSubLevel) == questionBit && !questionNode.isAnsweredCorrectly) {
 				questionNode.AnsweredCorrectly();
 				justGotCorrect = true;
 			}
@@ -1274,7 +1274,7 @@ public class GamePlayScene : BasicUI {
 			timeLeft = 6f;
 		}
 		
-		if (player.dbMode == "mobile" && !won && AdsHelper.GetSingleton().IsThereAnyAdsSupport() && !shownSkipWatchAdsDialogDialog) {
+		if (player.dbMode == "mobile" && !won && AdsHelper.GetSingleton().IsThereAnyAdsSupport() && !shownSkipWatchAdsDialog) {
 			if (currentLevel == 7 || currentLevel == 11) {
 			
 			// The timer runs only when no reveal or removal has been used. The dialog also waits
@@ -1286,7 +1286,7 @@ public class GamePlayScene : BasicUI {
 						// The flag is set only when the dialog actually opened, so a refused open
 						// tries again on a later frame.
 						if (FindObjectOfType<AppDirector>().OpenSkipWatchAdsDialog()) {
-							shownSkipWatchAdsDialogDialog = true;
+							shownSkipWatchAdsDialog = true;
 						}
 					}
 				}
@@ -1301,8 +1301,8 @@ public class GamePlayScene : BasicUI {
 			System.DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
 			long currentEpochTime = (long)(System.DateTime.UtcNow - epochStart).TotalMilliseconds;
 			
-			long timeLeft = player.freeGoldRegenCounter - currentEpochTime;
-			if (timeLeft < 0) {
+			long freeGoldTimeLeft = player.freeGoldRegenCounter - currentEpochTime;
+			if (freeGoldTimeLeft < 0) {
 				if (AdsHelper.GetSingleton().IsThereAnyRewardedAdsReady()) {
 					freeCoinsButton.GetComponentInChildren<UnityEngine.UI.Text>().text = "Ads -> 60 Coins";
 				} else {
@@ -1318,10 +1318,10 @@ public class GamePlayScene : BasicUI {
 				
 				// Converts the remaining milliseconds to seconds and splits them into hh:mm:ss.
 				// Example: 3725000 ms gives 01:02:05.
-				timeLeft /= 1000;
-				long hh = timeLeft / (60*60);
-				long mm = (timeLeft - hh*60*60)/60;
-				long ss = timeLeft - hh*60*60 - mm*60;
+				freeGoldTimeLeft /= 1000;
+				long hh = freeGoldTimeLeft / (60*60);
+				long mm = (freeGoldTimeLeft - hh*60*60)/60;
+				long ss = freeGoldTimeLeft - hh*60*60 - mm*60;
 				string hhString = string.Empty;
 				if (hh < 10) {
 					hhString = "0" + hh;
@@ -1466,73 +1466,73 @@ public class GamePlayScene : BasicUI {
 	public override void UpdateSize() {
 		
 		float minRatio = GlobalState.MinRatio;
-		float temp_widthRatio = GlobalState.WidthRatio;
-		float temp_heightRatio = GlobalState.HeightRatio;
+		float widthRatio = GlobalState.WidthRatio;
+		float heightRatio = GlobalState.HeightRatio;
 		
-		Vector3 tempScale = new Vector3(minRatio, minRatio, 1);
+		Vector3 adaptiveScale = new Vector3(minRatio, minRatio, 1);
 		
 		background.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
 		foreground.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
 
 		// Bottom Line
-		freeCoinsButton.transform.localScale = tempScale;
-		likeButton.transform.localScale = tempScale;
-		rateButton.transform.localScale = tempScale;
-		shuffleButton.transform.localScale = tempScale;
-		clearButton.transform.localScale = tempScale;
-		shareButton.transform.localScale = tempScale;
+		freeCoinsButton.transform.localScale = adaptiveScale;
+		likeButton.transform.localScale = adaptiveScale;
+		rateButton.transform.localScale = adaptiveScale;
+		shuffleButton.transform.localScale = adaptiveScale;
+		clearButton.transform.localScale = adaptiveScale;
+		shareButton.transform.localScale = adaptiveScale;
 		
-		freeCoinsButton.transform.localPosition = new Vector3(Screen.width * 0.5f - 192 * temp_widthRatio, Screen.height * 0.5f - 210*temp_heightRatio , 0);
-		likeButton.transform.localPosition = new Vector3(-Screen.width * 0.5f + 192 * temp_widthRatio, Screen.height * 0.5f - 210 * temp_heightRatio, 0);
+		freeCoinsButton.transform.localPosition = new Vector3(Screen.width * 0.5f - 192 * widthRatio, Screen.height * 0.5f - 210*heightRatio , 0);
+		likeButton.transform.localPosition = new Vector3(-Screen.width * 0.5f + 192 * widthRatio, Screen.height * 0.5f - 210 * heightRatio, 0);
 		rateButton.transform.localPosition = likeButton.transform.localPosition;
 		
 		if (GlobalState.IsVertical) {
-			tutorialFinger.transform.localScale = tempScale;
-			characterTray.transform.localScale = tempScale;
-			answerTray.transform.localScale = tempScale;
+			tutorialFinger.transform.localScale = adaptiveScale;
+			characterTray.transform.localScale = adaptiveScale;
+			answerTray.transform.localScale = adaptiveScale;
 			
-			characterTray.transform.localPosition = new Vector3(0 * temp_widthRatio, -764 * temp_heightRatio, 0);
-			answerTray.transform.localPosition = new Vector3(0 * temp_widthRatio, -344 * temp_heightRatio, 0);
+			characterTray.transform.localPosition = new Vector3(0 * widthRatio, -764 * heightRatio, 0);
+			answerTray.transform.localPosition = new Vector3(0 * widthRatio, -344 * heightRatio, 0);
 			
 			characterTray.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width / characterTray.transform.localScale.x, 680);
 			answerTray.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width / answerTray.transform.localScale.x, answerTray.GetComponent<RectTransform>().sizeDelta.y);
 			
-			revealDialog.transform.localScale = tempScale;
-			revealDialog.transform.localPosition = new Vector3(0 * temp_widthRatio, -764 * temp_heightRatio, 0);
+			revealDialog.transform.localScale = adaptiveScale;
+			revealDialog.transform.localPosition = new Vector3(0 * widthRatio, -764 * heightRatio, 0);
 			revealDialog.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width / revealDialog.transform.localScale.x, 680);
 			
-			shuffleButton.transform.localPosition = new Vector3(-525 * temp_widthRatio, -176 * temp_heightRatio, 0);
-			clearButton.transform.localPosition = new Vector3(-386 * temp_widthRatio, -176 * temp_heightRatio, 0);
-			shareButton.transform.localPosition = new Vector3(525 * temp_widthRatio, -176 * temp_heightRatio, 0);
+			shuffleButton.transform.localPosition = new Vector3(-525 * widthRatio, -176 * heightRatio, 0);
+			clearButton.transform.localPosition = new Vector3(-386 * widthRatio, -176 * heightRatio, 0);
+			shareButton.transform.localPosition = new Vector3(525 * widthRatio, -176 * heightRatio, 0);
 			
-			questionNodeLayer.transform.localScale = tempScale;
-			questionNodeLayer.transform.localPosition = new Vector3(questionNodeLayer.transform.localPosition.x, 360 * temp_heightRatio, 0);
+			questionNodeLayer.transform.localScale = adaptiveScale;
+			questionNodeLayer.transform.localPosition = new Vector3(questionNodeLayer.transform.localPosition.x, 360 * heightRatio, 0);
 
-			endGameElement.transform.localScale = tempScale;
+			endGameElement.transform.localScale = adaptiveScale;
 		} else {
-			const float tempRatio = 0.73f;
-			Vector3 tempScale2 = new Vector3(temp_heightRatio * tempRatio, temp_heightRatio * tempRatio, 1);
-			tutorialFinger.transform.localScale = tempScale2;
-			characterTray.transform.localScale = tempScale2;
-			answerTray.transform.localScale = tempScale2;
+			const float landscapeRatio = 0.73f;
+			Vector3 landscapeScale = new Vector3(heightRatio * landscapeRatio, heightRatio * landscapeRatio, 1);
+			tutorialFinger.transform.localScale = landscapeScale;
+			characterTray.transform.localScale = landscapeScale;
+			answerTray.transform.localScale = landscapeScale;
 			
-			characterTray.transform.localPosition = new Vector3(0 * temp_widthRatio, -Screen.height * 0.5f + 243 * temp_heightRatio * tempRatio, 0);
-			answerTray.transform.localPosition = new Vector3(0 * temp_widthRatio, -Screen.height * 0.5f + 566 * temp_heightRatio * tempRatio, 0);
+			characterTray.transform.localPosition = new Vector3(0 * widthRatio, -Screen.height * 0.5f + 243 * heightRatio * landscapeRatio, 0);
+			answerTray.transform.localPosition = new Vector3(0 * widthRatio, -Screen.height * 0.5f + 566 * heightRatio * landscapeRatio, 0);
 
 			characterTray.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width / characterTray.transform.localScale.x, characterTray.GetComponent<RectTransform>().sizeDelta.y);
 			answerTray.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width / answerTray.transform.localScale.x, answerTray.GetComponent<RectTransform>().sizeDelta.y);
 
-			revealDialog.transform.localScale = tempScale2;
-			revealDialog.transform.localPosition = new Vector3(0 * temp_widthRatio, characterTray.transform.localPosition.y, 0);
+			revealDialog.transform.localScale = landscapeScale;
+			revealDialog.transform.localPosition = new Vector3(0 * widthRatio, characterTray.transform.localPosition.y, 0);
 			revealDialog.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width / revealDialog.transform.localScale.x, revealDialog.GetComponent<RectTransform>().sizeDelta.y);
 
-			shuffleButton.transform.localPosition = new Vector3(-Screen.width * 0.5f + 465 * temp_widthRatio, freeCoinsButton.transform.localPosition.y, 0);
-			clearButton.transform.localPosition = new Vector3(-Screen.width * 0.5f + 604 * temp_widthRatio, freeCoinsButton.transform.localPosition.y, 0);
-			shareButton.transform.localPosition = new Vector3(Screen.width * 0.5f - 465 * temp_widthRatio, freeCoinsButton.transform.localPosition.y, 0);
+			shuffleButton.transform.localPosition = new Vector3(-Screen.width * 0.5f + 465 * widthRatio, freeCoinsButton.transform.localPosition.y, 0);
+			clearButton.transform.localPosition = new Vector3(-Screen.width * 0.5f + 604 * widthRatio, freeCoinsButton.transform.localPosition.y, 0);
+			shareButton.transform.localPosition = new Vector3(Screen.width * 0.5f - 465 * widthRatio, freeCoinsButton.transform.localPosition.y, 0);
 			
-			questionNodeLayer.transform.localScale = tempScale2;
-			questionNodeLayer.transform.localPosition = new Vector3(0, 120 * temp_heightRatio, 0);
-			endGameElement.transform.localScale = tempScale2;
+			questionNodeLayer.transform.localScale = landscapeScale;
+			questionNodeLayer.transform.localPosition = new Vector3(0, 120 * heightRatio, 0);
+			endGameElement.transform.localScale = landscapeScale;
 		}
 		ShowTutorialScene();
 	}

@@ -31,8 +31,8 @@ public class LoadingScene : BasicUI {
 	public override void UpdateSize() {
 		// The screen-sized backdrop keeps the scenes behind from being touched while loading
 		GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
-		Vector3 tempScale = new Vector3(GlobalState.MinRatio, GlobalState.MinRatio, 1);
-		loadingText.transform.localScale = tempScale;
-		loginButton.transform.localScale = tempScale;
+		Vector3 adaptiveScale = new Vector3(GlobalState.MinRatio, GlobalState.MinRatio, 1);
+		loadingText.transform.localScale = adaptiveScale;
+		loginButton.transform.localScale = adaptiveScale;
 	}
 }

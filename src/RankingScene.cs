@@ -70,21 +70,21 @@ public class RankingScene : BasicUI {
 		float heightRatio = GlobalState.HeightRatio;
 
 		// Scale by the smaller screen ratio, so elements keep their aspect on any screen shape.
-		Vector3 adaptivePivot = new Vector3(minRatio, minRatio, 1);
+		Vector3 adaptiveScale = new Vector3(minRatio, minRatio, 1);
 		
 		background.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
 		
 		topBar.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, 134 * minRatio);
 		topBar.transform.localPosition = new Vector3(-Screen.width * 0.5f, Screen.height * 0.5f, 1);
 		
-		titleText.transform.localScale = adaptivePivot;
-		closeButton.transform.localScale = adaptivePivot;
+		titleText.transform.localScale = adaptiveScale;
+		closeButton.transform.localScale = adaptiveScale;
 		closeButton.transform.localPosition = new Vector3(Screen.width - 67 * minRatio, -67 * minRatio, 1);
 		
 		bottomBar.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, 134 * minRatio);
 		bottomBar.transform.localPosition = new Vector3(-Screen.width * 0.5f, -Screen.height * 0.5f, 1);
 		
-		inviteButton.transform.localScale = adaptivePivot;
+		inviteButton.transform.localScale = adaptiveScale;
 		
 		// Centres the 1202-unit-wide content; the leftover width is split equally between the two
 		// sides.
