@@ -301,8 +301,7 @@ public class AppDirector : MonoBehaviour
 		}
 		JSONNode theNode = SimpleJSON.JSONNode.Parse (www.text);
 		if (theNode != null && theNode["mt"] != null && theNode["mt"].Value == "flv") {
-			string ver = theNode["ver"].Value;
-			levelFileVersion = ver;
+			levelFileVersion = theNode["ver"].Value;
 
 			// The level file URL includes the version returned by the server. A new version
 			// therefore means a new path.

@@ -246,7 +246,7 @@ public class GamePlayScene : BasicUI {
 			GameObject characterButtonGameObject = characterButtons[i];
 			CharacterButton characterButton = characterButtonGameObject.GetComponent<CharacterButton>();
 			if (!characterButton.bombed && !characterButton.used && characterButton.characterString.ToUpper() == incharacter.ToUpper()) {
-				PressCharacterButton(characterButtonGameObject.GetComponent<CharacterButton>());
+				PressCharacterButton(characterButton);
 				break;
 			}
 		}
@@ -1030,8 +1030,7 @@ public class GamePlayScene : BasicUI {
 		hashtable.Add("color", Color.white);
 		// wonDelay is used once and then reset: a skip by ad sets it to 3 seconds so the reveal
 		// can be seen before the win screen.
-		float delay = wonDelay;
-		hashtable.Add("delay", delay);
+		hashtable.Add("delay", wonDelay);
 		hashtable.Add("time", 1.0f);
 		hashtable.Add("looptype", iTween.LoopType.none);
 		// iTween calls this method by name on this object, so renaming it breaks the win sequence.
@@ -1135,9 +1134,7 @@ public class GamePlayScene : BasicUI {
 	}
 
 	private void PlayStars() {
-		string prefabPath = "Prefabs/StarsYellow";
-	
-		GameObject stars = Instantiate(Resources.Load(prefabPath)) as GameObject;
+		GameObject stars = Instantiate(Resources.Load("Prefabs/StarsYellow")) as GameObject;
 		stars.transform.position = new Vector3(clearedText.transform.position.x, clearedText.transform.position.y, -3);
 		// The second startSize assignment replaces the first one.
 		stars.GetComponent<ParticleSystem>().startSize = 1.2f * GlobalState.MinRatio;
@@ -1263,10 +1260,9 @@ public class GamePlayScene : BasicUI {
 		timeLeft -= Time.deltaTime;
 		if (timeLeft < 0) {
 			hintsButton.transform.localScale = new Vector3(1.15f, 1.15f, 1);
-			float tweenTime = 0.6f;
 			Hashtable hash = new Hashtable();
 			hash.Add("scale", new Vector3(1, 1, 1));
-			hash.Add("time", tweenTime);
+			hash.Add("time", 0.6f);
 			hash.Add("looptype", iTween.LoopType.none);
 			hash.Add("easeType", iTween.EaseType.easeOutExpo);
 			iTween.ScaleTo(hintsButton, hash);

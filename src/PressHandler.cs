@@ -18,8 +18,7 @@ public class PressHandler : MonoBehaviour, IPointerDownHandler
 		// Only buttons that are not rate buttons open the fan page. OnPress fires in both cases,
 		// after the page is opened.
 		if (!rateButton) {
-			string Uri = "https://www.facebook.com/" + GameConfig.FanPageId + "/";
-			Application.OpenURL (Uri);
+			Application.OpenURL ("https://www.facebook.com/" + GameConfig.FanPageId + "/");
 		}
 		OnPress.Invoke ();
 	}

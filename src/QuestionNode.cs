@@ -81,7 +81,7 @@ public class QuestionNode : MonoBehaviour {
 			string answerCharacter = answerCharacters[i].ToString();
 			// Slots are 118 units apart, with the first centred at 53; for a 3-letter answer the
 			// centres fall at 53, 171 and 289.
-			GameObject answerSlot = Instantiate(Resources.Load("Prefabs/" + "AnswerSlot")) as GameObject;
+			GameObject answerSlot = Instantiate(Resources.Load("Prefabs/AnswerSlot")) as GameObject;
 			answerSlot.transform.SetParent(answerGroupSlot.transform, false);
 			answerSlot.GetComponent<AnswerSlot>().InitWithAnswerCharacter(answerCharacter);
 			answerSlot.transform.localPosition = new Vector3(53 + (118 * i), 0, 0);

@@ -66,8 +66,6 @@ public class RankingScene : BasicUI {
 	public override void UpdateSize() {
 
 		float minRatio = GlobalState.MinRatio;
-		float widthRatio = GlobalState.WidthRatio;
-		float heightRatio = GlobalState.HeightRatio;
 
 		// Scale by the smaller screen ratio, so elements keep their aspect on any screen shape.
 		Vector3 adaptiveScale = new Vector3(minRatio, minRatio, 1);
@@ -102,7 +100,7 @@ public class RankingScene : BasicUI {
 		
 		Player player = GameObject.FindObjectOfType<Player>();
 
-		GameObject rankingRecord = Instantiate(Resources.Load("Prefabs/" + "RankingRecord")) as GameObject;
+		GameObject rankingRecord = Instantiate(Resources.Load("Prefabs/RankingRecord")) as GameObject;
 		rankingRecord.transform.SetParent(rankingRecordLayer.transform, false);
 		rankingRecord.GetComponent<RankingRecord>().SetFacebookUid(player.facebookUid);
 		rankingRecord.GetComponent<RankingRecord>().SetScore(player.score);
@@ -114,7 +112,7 @@ public class RankingScene : BasicUI {
 
 		for (int i = 0; i < numberOfFacebookFriends; i++) {
 			
-			rankingRecord = Instantiate(Resources.Load("Prefabs/" + "RankingRecord")) as GameObject;
+			rankingRecord = Instantiate(Resources.Load("Prefabs/RankingRecord")) as GameObject;
 			rankingRecord.transform.SetParent(rankingRecordLayer.transform, false);
 			rankingRecord.GetComponent<RankingRecord>().SetFacebookUid(player.GetFriendUidAtIndex(i));
 			rankingRecord.GetComponent<RankingRecord>().SetScore(player.GetFriendScoreAtIndex(i));
