@@ -500,7 +500,7 @@ public class GamePlayScene : BasicUI {
 		}
 		
 		FindObjectOfType<AppDirector>().PlaySfx("place", 1.0f);
-		FindObjectOfType<Player>().SaveRateMode(2);
+		FindObjectOfType<Player>().SaveRateMode(RateMode.Remind);
 		// Package IDs containing "amazon" open the Amazon store link; all others open the Play
 		// store link.
 		if (Application.identifier.Contains("amazon")) {
@@ -521,7 +521,7 @@ public class GamePlayScene : BasicUI {
 		}
 		
 		FindObjectOfType<AppDirector>().PlaySfx("place", 1.0f);
-		FindObjectOfType<Player>().SaveRateMode(2);
+		FindObjectOfType<Player>().SaveRateMode(RateMode.Remind);
 	}
 
 	public void OnShareButtonPressed() {
@@ -1254,7 +1254,7 @@ public class GamePlayScene : BasicUI {
 	void Update() {
 		
 		Player player = FindObjectOfType<Player>();
-		rateButton.SetActive(player.rateMode != 2);
+		rateButton.SetActive(player.rateMode != RateMode.Remind);
 		likeButton.SetActive(false);
 		
 		timeLeft -= Time.deltaTime;

@@ -49,9 +49,7 @@ public class RateDialog : MonoBehaviour {
 		}
 
 		GameObject.FindObjectOfType<AppDirector>().PlaySfx("pull-back", 1);
-		// Records the decline with mode 0 passed as a bare number, while the other buttons pass
-		// named RateMode values.
-		GameObject.FindObjectOfType<Player>().SaveRateMode(0);
+		GameObject.FindObjectOfType<Player>().SaveRateMode(RateMode.Rated);
 		GameObject.FindObjectOfType<AppDirector>().CloseDialog();
 	}
 
