@@ -5,7 +5,7 @@ using UnityEngine.Advertisements;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// Jobs 4 to 9 (hints, coins, ads, purchases), and the rules they rest on.
+// Hints, coins, ads and purchases, and the rules they rest on.
 public class CoinTests : GameTest
 {
 	[Fact]

@@ -3,7 +3,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// Jobs 14 and 17 (login and ranking, the online level file), and the rules they rest on.
+// Login and ranking, the online level file, and the rules they rest on.
 public class LoginTests : GameTest
 {
 	static string Board()

@@ -5,7 +5,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// Jobs 10 to 13 (settings, rating, reset, more games), and the rules they rest on.
+// Settings, rating, reset and more games, and the rules they rest on.
 public class MenuTests : GameTest
 {
 	[Fact]

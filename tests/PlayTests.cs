@@ -4,7 +4,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1, 2, 3, 15 and 16, and the rules of play they rest on.
+// Start, play, random mode, the last level, sharing and the back key, and the rules of play they rest on.
 public class PlayTests : GameTest
 {
 	[Fact]
