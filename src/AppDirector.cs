@@ -565,15 +565,8 @@ public class AppDirector : MonoBehaviour
 
 		// Set position
 		currentDialog.transform.localPosition = new Vector3(0, 0, 1);
-		// Scales the dialog by MinRatio unless that would make it taller than 95% of the screen.
-		// In that case the scale is Screen.height*0.95/sizeDelta.y. For example, with height 1000
-		// and size 1200, the scale is 0.79.
-		if (currentDialog.GetComponent<RectTransform>().sizeDelta.y * GlobalState.MinRatio > Screen.height * 0.95f) { // resize the dialog
-			float specialMinRatio = GlobalState.MinRatio * (Screen.height * 0.95f / (currentDialog.GetComponent<RectTransform>().sizeDelta.y * GlobalState.MinRatio));
-			currentDialog.transform.localScale = new Vector3(specialMinRatio, specialMinRatio, 1);
-		} else {
-			currentDialog.transform.localScale = new Vector3(GlobalState.MinRatio, GlobalState.MinRatio, 1);
-		}
+		float dialogRatio = CurrentDialogRatio();
+		currentDialog.transform.localScale = new Vector3(dialogRatio, dialogRatio, 1);
 
 		ShowDialogCover();
 
@@ -591,6 +584,19 @@ public class AppDirector : MonoBehaviour
 		moveInParams.Add("oncomplete", "OnMoveInCurrentDialogComplete");
 		moveInParams.Add("oncompletetarget", this.gameObject);
 		iTween.MoveTo(currentDialog, moveInParams);
+	}
+
+	/// <summary>
+	/// Scales the dialog by MinRatio unless that would make it taller than 95% of the screen.
+	/// In that case the scale is Screen.height*0.95/sizeDelta.y. For example, with height 1000
+	/// and size 1200, the scale is 0.79.
+	/// </summary>
+	private float CurrentDialogRatio()
+	{
+		if (currentDialog.GetComponent<RectTransform>().sizeDelta.y * GlobalState.MinRatio > Screen.height * 0.95f) { // resize the dialog
+			return GlobalState.MinRatio * (Screen.height * 0.95f / (currentDialog.GetComponent<RectTransform>().sizeDelta.y * GlobalState.MinRatio));
+		}
+		return GlobalState.MinRatio;
 	}
 
 	private void OnMoveInCurrentDialogComplete()
@@ -748,8 +754,7 @@ public class AppDirector : MonoBehaviour
 		}
 
 		if (currentDialog != null) {
-			// The same 95% height cap as when the dialog opened.
-			float dialogRatio = Mathf.Min(GlobalState.MinRatio, Screen.height * 0.95f / currentDialog.GetComponent<RectTransform>().sizeDelta.y);
+			float dialogRatio = CurrentDialogRatio();
 			currentDialog.transform.localScale = new Vector3(dialogRatio, dialogRatio, 1);
 		}
 
